@@ -6,7 +6,7 @@ using System.Collections;
 /// </summary>
 public abstract class AbstractNoteObject : MonoBehaviour {
 
-	public const float baseTime = 0.8f;
+	public readonly float baseTime = 0.8f;
 	
 	public abstract void EnterScene (Vector3 targetPosition);
 

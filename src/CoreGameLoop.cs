@@ -1101,7 +1101,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
         
 		AccidentalType accidental = NotationFunctions.GetAccidentalTypeFromNoteString(note);
 
-        if(accidental == AccidentalType.None){
+        if(accidental == AccidentalType.Natural){
 			AccidentalLabel.enabled = false;
 		}else{
 			AccidentalLabel.transform.localPosition = notePos;
