@@ -46,5 +46,26 @@ public static class Play
 
 	public static string Dialog { get { return NativeUI.Open.Count > 0 ? NativeUI.Open[NativeUI.Open.Count - 1].Title : null; } }
 
+	/// <summary>The note the game last asked for, as its log names it.</summary>
+	public static string Target {
+		get {
+			string log = Log.ToString();
+			int i = log.LastIndexOf("noteToGuess = ");
+			return i < 0 ? null : log.Substring(i + 14).Split(' ')[0];
+		}
+	}
+
+	/// <summary>Starts a session, allows the microphone and calibrates on middle C.</summary>
+	public static void Calibrate()
+	{
+		Run("tap CoreGameLoop StartSession", "answer 1", "play C4", "wait 1");
+	}
+
+	/// <summary>Plays the notes the game asks for until the level is over, or for at most this many.</summary>
+	public static void PlayNotes(int most = 50)
+	{
+		for (int i = 0; i < most && CoreGameLoop.Instance.IsPlayingGame; i++) { Run("play " + Target, "wait 1"); }
+	}
+
 	public static void NoErrors() { Assert.Empty(Host.Errors.Select(e => e.ToString())); }
 }
