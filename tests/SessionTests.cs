@@ -177,7 +177,7 @@ public class SessionTests
 	{
 		Play.Fresh(("currentver", 155), ("counter-levelcomplete", 4));
 		Play.Run("tap TimerAndHighScore ToggleTimer");
-		Play.Run("tap CoreGameLoop StartSession", "answer 1", "play C4", "wait 1");
+		Play.Run("tap CoreGameLoop StartSession", "answer 1", "play C4", "wait 1", "tap CoreGameLoop IncorrectTest");
 		Assert.False(Label("PenaltyLabel").enabled);
 		Play.PlayNotes();
 		Play.Run("wait 1");
@@ -196,7 +196,7 @@ public class SessionTests
 
 		Play.Run("tap LevelCompleteWindow TimeBoxTapped");
 		Assert.Equal("Results", Play.Dialog);
-		Assert.Contains("Penalty Time: 0sec (0 penalties)", NativeDialogText());
+		Assert.Contains("Penalty Time: 5sec (1 penalty)", NativeDialogText());
 		Play.Run("answer 1", "tap CoreGameLoop RateNowButton");
 		Assert.Contains("[open url] market://", Play.Log.ToString());
 		Play.Run("tap LevelCompleteWindow LevelInfoBoxTapped");
