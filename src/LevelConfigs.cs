@@ -173,7 +173,7 @@ public class LevelConfig
 			// The same level yields a different code depending on the editor's current special
 			// mode. The canonical setter ignores these extra keys.
 			if (Singleton<LevelEditorManager>.Instance.ActiveSpecialMode == LevelEditorManager.SpecialMode.Supersonics)				
-				clusterCodeString = "theme=supersonics&key=YOUR_THEME_KEY&" + clusterCodeString;
+				clusterCodeString = "theme=supersonics&key=9lsb2vyfr5fsurse&" + clusterCodeString;
 						
 			return clusterCodeString;
 		} set {

@@ -201,7 +201,7 @@ public class OuterGameLoop : Singleton<OuterGameLoop> {
 		
 		if(Input.GetKeyUp(KeyCode.Escape)) {
 			// QUIT APP ON ORIGINAL SCREEN
-			if(Singleton<LevelEditorManager>.Instance.Visible) {
+			if(Singleton<LevelEditorManager>.Instance.Visible || Singleton<LevelEditorManager>.Instance.CameraActive) {
 				
 				Singleton<LevelEditorManager>.Instance.BackButtonPressed();
 				

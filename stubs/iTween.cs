@@ -106,12 +106,11 @@ public class iTween : MonoBehaviour
 
 	float Arg(string axis, float current)
 	{
-		if (!args.ContainsKey(axis)) { return relative && kind == Kind.Scale ? current : current; }
+		if (!args.ContainsKey(axis)) { return current; }
 		float v = Convert.ToSingle(args[axis], CultureInfo.InvariantCulture);
 		switch (kind) {
 		case Kind.Scale: return relative ? current * v : v;
 		case Kind.Rotate: return relative ? current + v * 360f : v;
-		case Kind.PunchScale: return v;
 		default: return v;
 		}
 	}

@@ -281,6 +281,10 @@ namespace UnityEngine
 		static void DestroyNow(Object o)
 		{
 			if (o.destroyed) { return; }
+			if (!(o is GameObject) && !(o is Component)) {
+				o.destroyed = true;
+				return;
+			}
 			List<Component> comps = o is GameObject go ? Subtree(go, true) : new List<Component> { (Component)o };
 			foreach (Component c in comps) {
 				if (c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy && awoken.Contains(c)) { Call(c, "OnDisable"); }
