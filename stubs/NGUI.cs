@@ -73,7 +73,6 @@ public class UIInput : MonoBehaviour
 public class UIRoot : MonoBehaviour
 {
 	public bool fitWidth = true;
-	public bool fitHeight = true;
 
 	public void UpdateScale(bool updateAnchors) { }
 }

@@ -133,7 +133,7 @@ public class DesignerTests
 		Assert.True(Program.Resolve("ButtonsPanel").activeSelf);
 
 		Play.Run("answer 1", "tap LevelEditorManager SendLevelCard", "tap ShareMenu/Clipboard OnClick");
-		Assert.Equal(Custom.LevelURL, UniPasteBoard.GetClipBoardString());
+		Assert.Contains("[clipboard] " + Custom.LevelURL, Play.Log.ToString());
 		Assert.Equal("Level Card Link Copied to Clipboard", Play.Dialog);
 		Play.Run("answer 1", "tap LevelEditorManager SendLevelCard", "tap ShareMenu/Email OnClick", "wait 0.1");
 		Assert.Contains("[share] mail subject: Note Rush Level Card: My Level Card", Play.Log.ToString());

@@ -41,17 +41,10 @@ public class UniRate
 	}
 }
 
+/// <summary>The clipboard: what is copied is printed, for the player to paste.</summary>
 public static class UniPasteBoard
 {
-	internal static string text = string.Empty;
-
-	public static void SetClipBoardString(string value)
-	{
-		text = value;
-		Host.Output.WriteLine("[clipboard] " + value);
-	}
-
-	public static string GetClipBoardString() { return text; }
+	public static void SetClipBoardString(string value) { Host.Output.WriteLine("[clipboard] " + value); }
 }
 
 public static class iPhoneSpeaker

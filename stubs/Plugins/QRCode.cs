@@ -12,7 +12,7 @@ public class QRCodeEncodeController : MonoBehaviour
 
 	public event QREncodeFinished onQREncodeFinished;
 
-	public int e_QRCodeWidth = 512;
+	const int Width = 512;
 	public float e_EmbedLogoRatio = 0.15f;
 	public Texture2D e_QRLogoTex;
 
@@ -22,7 +22,7 @@ public class QRCodeEncodeController : MonoBehaviour
 		BarcodeWriterPixelData writer = new BarcodeWriterPixelData {
 			Format = BarcodeFormat.QR_CODE,
 			Options = new EncodingOptions {
-				Width = e_QRCodeWidth, Height = e_QRCodeWidth, Margin = 1,
+				Width = Width, Height = Width, Margin = 1,
 				Hints = { { EncodeHintType.ERROR_CORRECTION, ErrorCorrectionLevel.H } }
 			}
 		};

@@ -97,8 +97,6 @@ namespace UnityEngine
 
 		public static void End(string deviceName) { recordingClip = null; }
 
-		public static bool IsRecording(string deviceName) { return recording; }
-
 		/// <summary>The sample the recording has reached in its looping clip.</summary>
 		public static int GetPosition(string deviceName)
 		{

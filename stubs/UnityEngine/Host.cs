@@ -68,7 +68,6 @@ namespace UnityEngine
 			VoxelBusters.NativePlugins.NativeUI.Reset();
 			PartaGames.Android.PermissionGranterUnity.Reset();
 			QRCodeDecodeController.CameraImage = null;
-			UniPasteBoard.text = string.Empty;
 		}
 
 		/// <summary>Runs one frame: time, Starts, Updates, coroutines, the frame's end and destroys.</summary>
@@ -384,12 +383,6 @@ namespace UnityEngine
 		{
 			Errors.Add(e);
 			Output.WriteLine(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
-		}
-
-		/// <summary>Every live object of the scene, roots first, for a host that lists what is shown.</summary>
-		public static IEnumerable<GameObject> Roots()
-		{
-			return objects.Where(o => !o.asset && !o.destroyed && o.transform.parent == null).ToList();
 		}
 
 		/// <summary>The object at a path whether active or not, without making one; null when none.</summary>

@@ -5,13 +5,6 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	public struct Vector2
-	{
-		public float x, y;
-
-		public Vector2(float x, float y) { this.x = x; this.y = y; }
-	}
-
 	public struct Vector3
 	{
 		public float x, y, z;

@@ -64,10 +64,7 @@ namespace UnityEngine
 		public static T[] FindObjectsOfType<T>() where T : Object { return Host.FindAll(typeof(T)).Cast<T>().ToArray(); }
 	}
 
-	public class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
-	}
+	public class ScriptableObject : Object { }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class SerializeField : Attribute { }
@@ -175,8 +172,6 @@ namespace UnityEngine
 			set { gameObject.name = value; }
 		}
 
-		public string tag { get; set; }
-
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
@@ -221,8 +216,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-
-		public void StopAllCoroutines() { Host.StopCoroutines(c => c.owner == this); }
 	}
 
 	public class YieldInstruction { }

@@ -47,7 +47,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { values[key] = value; }
 		public static void SetFloat(string key, float value) { values[key] = value; }
 		public static void SetString(string key, string value) { values[key] = value; }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteAll() { values.Clear(); }
 
 		/// <summary>Reads the file the host keeps them in: a line a key, "kind key value" with tabs.</summary>
@@ -220,9 +219,9 @@ namespace UnityEngine.EventSystems
 	public class EventSystem
 	{
 		public static EventSystem current { get; } = new EventSystem();
-		public GameObject currentSelectedGameObject { get; private set; }
 
-		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+		/// <summary>Nothing is selected by touch on the stand-in phone, so there is nothing to keep.</summary>
+		public void SetSelectedGameObject(GameObject selected) { }
 	}
 }
 
