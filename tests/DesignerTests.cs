@@ -198,8 +198,7 @@ public class DesignerTests
 
 		// On another phone, the bare QR code of that card unlocks the Supersonics theme.
 		Play.Fresh(("currentver", 155), ("flag-dismissedLevelDesignerWelcome", 1));
-		Texture2D picture = new Texture2D(1, 1);
-		picture.LoadImage(File.ReadAllBytes(saved.First(f => QRCodeDecodeController.DecodeByStaticPic(Load(f)) != "")));
+		Texture2D picture = saved.Select(Load).First(t => QRCodeDecodeController.DecodeByStaticPic(t) != "");
 		Assert.Equal(link, QRCodeDecodeController.DecodeByStaticPic(picture));
 		Assert.True(Designer.ApplyLevelURL(link, "test"));
 		Assert.Equal("Supersonics", OuterGameLoop.Instance.CurrentTheme.themeName);

@@ -32,11 +32,7 @@ namespace UnityEngine
 		public static void EndLoad()
 		{
 			Loading = false;
-			foreach (GameObject go in objects.ToList()) {
-				foreach (Component c in go.components.ToList()) {
-					if (!go.asset && go.activeInHierarchy && !c.destroyed) { Wake(c); }
-				}
-			}
+			WakeActive(objects.Where(o => !o.asset).SelectMany(o => o.components).ToList());
 		}
 
 		/// <summary>Destroys the whole scene and every stand-in's state, ready for another load.</summary>
@@ -108,6 +104,14 @@ namespace UnityEngine
 			if (!Loading && !c.gameObject.asset && c.gameObject.activeInHierarchy) { Wake(c); }
 		}
 
+		/// <summary>Wakes those of the components that are on active objects and still live.</summary>
+		static void WakeActive(List<Component> components)
+		{
+			foreach (Component c in components) {
+				if (c.gameObject.activeInHierarchy && !c.destroyed) { Wake(c); }
+			}
+		}
+
 		static void Wake(Component c)
 		{
 			if (!awoken.Contains(c)) {
@@ -126,9 +130,7 @@ namespace UnityEngine
 				StopCoroutines(r => r.owner == c);
 			}
 			if (Loading) { return; }
-			foreach (Component c in now.Except(before).ToList()) {
-				if (c.gameObject.activeInHierarchy && !c.destroyed) { Wake(c); }
-			}
+			WakeActive(now.Except(before).ToList());
 		}
 
 		internal static void EnabledChanged(Behaviour b)
@@ -227,11 +229,7 @@ namespace UnityEngine
 			}
 			copy.name = original.name + "(Clone)";
 			Loading = wasLoading;
-			if (!Loading) {
-				foreach (Component c in Subtree(copy, true).ToList()) {
-					if (c.gameObject.activeInHierarchy && !c.destroyed) { Wake(c); }
-				}
-			}
+			if (!Loading) { WakeActive(Subtree(copy, true)); }
 			return copy;
 		}
 
