@@ -827,6 +827,7 @@ public class LevelEditorManager : Singleton<LevelEditorManager>, IView {
                 {
                     ActiveSpecialMode = SpecialMode.Supersonics;
                     SupersonicsIcon.SetActive(true);
+                    Refresh();
                     NPBinding.UI.ShowAlertDialogWithSingleButton("Supersonics Mode Enabled", "Level Cards made in this mode will have a special 'Supersonics' tag embedded in them which will unlock the Supersonics theme when scanned.\n\nTo exit Supersonics mode simply force quit Note Rush and re-launch.", "OK", null);
                     return false;
                 }

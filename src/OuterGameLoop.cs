@@ -321,6 +321,7 @@ public class OuterGameLoop : Singleton<OuterGameLoop> {
 		}
 
 		// Switch current theme to new theme
+		themeRepo.themes[currentThemeIdx].DeactivateTheme();
 		currentThemeIdx = System.Array.IndexOf (themeRepo.themes, unlockedTheme);
 		unlockedTheme.ActivateTheme (CurrentClefs);
 		unlockedTheme.IsUnlocked = true;

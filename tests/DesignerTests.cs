@@ -186,6 +186,7 @@ public class DesignerTests
 		Assert.False(Designer.ApplyLevelURL("http://www.level-cards.example/t/?mode=create&name=supersonics&key=robh7k0vrllm1bkx-iweyigei1366agyq", "test"));
 		Assert.Equal("Supersonics Mode Enabled", Play.Dialog);
 		Assert.True(Program.Resolve("LevelCard/SupersonicsIcon").activeSelf);
+		Assert.Contains("theme=supersonics", QRCodeDecodeController.DecodeByStaticPic((Texture2D)Play.Get<UITexture>("LevelCard/QRCode").mainTexture));
 		Play.Run("answer 1", "answer 1", "tap OuterGameLoop btnShowLevelSelectionWindow", "tap LevelSelectionWindow OpenCustomNoteSelector");
 		Play.Run("tap TrebleNaturals/notes/3 ToggleActive", "tap TrebleNaturals/notes/5 ToggleActive", "wait 0.3");
 		string link = Custom.LevelURL;

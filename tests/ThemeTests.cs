@@ -63,6 +63,7 @@ public class ThemeTests
 		Assert.Equal("THEME UNLOCKED!", Play.Get<UILabel>("TitleBanner/TitleLabel").text);
 		Assert.Equal("BASKETBALL", Play.Get<UILabel>("NewThemeWindow/ThemeName").text);
 		Assert.Equal("Basketball", OuterGameLoop.Instance.CurrentTheme.themeName);
+		Assert.Equal(new[] { "Background-Court" }, Program.Resolve("BackgroundContainer").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
 		Assert.False(OuterGameLoop.Instance.UnlockThemeByName("Basketball", true));
 		Assert.True(OuterGameLoop.Instance.UnlockThemeByName("Basketball", false));
 		Assert.False(OuterGameLoop.Instance.UnlockThemeByName("No Such Theme", false));
