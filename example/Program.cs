@@ -123,7 +123,7 @@ public static class Program
 	public static string Look(GameObject go, int depth = 0)
 	{
 		Transform t = go.transform;
-		string line = new string(' ', depth * 2) + go.name + (go.activeSelf ? "" : " (hidden)");
+		string line = new string(' ', depth * 2) + go.name + ((depth == 0 ? go.activeInHierarchy : go.activeSelf) ? "" : " (hidden)");
 		if (t.localPosition != Vector3.zero) { line += " at " + t.localPosition; }
 		if (t.localScale != Vector3.one) { line += " scale " + t.localScale; }
 		if (t.localEulerAngles != Vector3.zero) { line += " turned " + t.localEulerAngles; }

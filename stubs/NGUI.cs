@@ -48,7 +48,13 @@ public class UITexture : UIWidget
 
 public class UISlider : MonoBehaviour
 {
-	public float value;
+	float current;
+
+	/// <summary>Kept within 0..1.</summary>
+	public float value {
+		get { return current; }
+		set { current = Mathf.Clamp(value, 0f, 1f); }
+	}
 
 	public override string ToString() { return "UISlider " + value.ToString("0.00", CultureInfo.InvariantCulture); }
 }

@@ -21,6 +21,7 @@ public class SessionTests
 		Play.PlayNotes();
 		Play.Run("wait 1");
 		Assert.True(LevelCompleteWindow.Instance.Visible);
+		Assert.Equal(1f, Play.Get<UISlider>("GameProgress/ProgressBar").value);
 		Assert.Equal("1", Label("Result-LevelInfo/LevelLabel").text);
 		Assert.True(Play.Get<UISprite>("Star_slot_03/Star_03").enabled);
 		float best = PlayerPrefs.GetFloat("default-hs-1", float.MaxValue);
@@ -168,8 +169,22 @@ public class SessionTests
 		Play.Run("wait 1");
 		Assert.True(Program.Resolve("MicPermission").activeSelf);
 		Assert.True(Label("MicPermission/PermissionMsgAndroid").enabled);
+		Assert.Contains("microphone", Label("MicPermission/PermissionMsgAndroid").text);
 		Play.Run("play C4", "wait 0.2");
 		Assert.False(Program.Resolve("MicPermission").activeSelf);
+		// Quitting hides the in-game widgets with the game view.
+		Play.Run("tap CoreGameLoop PauseSession", "answer 3");
+		Assert.False(Program.Resolve("GameProgress").activeInHierarchy);
+	}
+
+	[Fact]
+	public void ADeniedMicrophoneHearsSilenceAndTheMessageSaysSo()
+	{
+		Play.Fresh(("currentver", 155));
+		Play.Run("tap CoreGameLoop StartSession", "answer 2", "play C4", "wait 2");
+		Assert.True(CoreGameLoop.Instance.IsWaitingForC);
+		Assert.True(Program.Resolve("MicPermission").activeSelf);
+		Assert.True(Label("MicPermission/PermissionMsgAndroid").enabled);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the engine's audio and the phone's microphone. Nothing is played aloud: a source
 // knows what it plays and for how long. The microphone hears what the host sets (Microphone.Hear):
 // a steady tone or silence, which a source playing the microphone's clip gives to GetOutputData.
+// As on a phone, a microphone without the RECORD_AUDIO permission records silence.
 using System;
 
 namespace UnityEngine
@@ -56,7 +57,8 @@ namespace UnityEngine
 		/// <summary>The newest samples of what plays: what the microphone hears for its clip, else zeros.</summary>
 		public void GetOutputData(float[] samples, int channel)
 		{
-			bool hearing = playStart >= 0 && clip != null && clip.microphone && Microphone.recording;
+			bool hearing = playStart >= 0 && clip != null && clip.microphone && Microphone.recording
+				&& PartaGames.Android.PermissionGranterUnity.IsPermissionGranted("android.permission.RECORD_AUDIO");
 			double rate = AudioSettings.outputSampleRate;
 			double end = Time.time * rate;
 			for (int i = 0; i < samples.Length; i++) {
