@@ -37,9 +37,11 @@ public sealed class ConfigControllerSingleton : ConfigController {
   }
 
   /// <summary>
-  /// This clears the slot even when a rejected duplicate is destroyed, so later lookups then throw.
+  /// Clears the slot only when the kept instance is destroyed; a rejected duplicate leaves it.
   /// </summary>
   void OnDestroy() {
-    instance_ = null;
+    if(instance_ == this){
+      instance_ = null;
+    }
   }
 }

@@ -273,7 +273,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
 		if(TotalTime < 60) {
 			TimerLabel.text = TotalTime.ToString("N2");
 		} else {
-			TimerLabel.text = System.String.Format("{0:0}:{1:00.0}", (int)(TotalTime / 60), TotalTime % 60);
+			TimerLabel.text = NotationFunctions.FormatTime(TotalTime, 1);
 		}
 
 		if (listening && !isPaused) {
@@ -401,7 +401,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
 						    noteText.text = "Offset: " + tempTuningOffset.ToString("F2") + " (" + dbValue.ToString("F0") + " dB)";
                         }
 						tuningOffsetSum += tempTuningOffset;
-                        avgVolumeDB += dbValue;
+                        avgVolumeDB = avgVolumeDB * tuningReps + dbValue;
 						badTuningReps = 0;
 						tuningReps++;
 
@@ -471,7 +471,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
 
 				if(dbValue < (avgVolumeDB + volumeDBMargin)){
 					if(noteText != null) {
-                        noteText.text = "Too Soft!! (" + dbValue.ToString("F0") + " dB < " + avgVolumeDB + volumeDBMargin + ")";
+                        noteText.text = "Too Soft!! (" + dbValue.ToString("F0") + " dB < " + (avgVolumeDB + volumeDBMargin) + ")";
                     }
 					guessResult = 0;
 					offsetNoteGuess = 0f;
@@ -1150,6 +1150,8 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
 		}
 	}
 
+	private Coroutine micStarting;
+
 	private bool setUpMic() {
         micAudio.volume = 1;
 		micAudio.clip = null;
@@ -1157,7 +1159,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
 		micAudio.mute = false;
         try
         {
-            StartCoroutine(StartMicrophone());
+            micStarting = StartCoroutine(StartMicrophone());
         }
         catch (UnityException)
         {
@@ -1193,6 +1195,9 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
     }
 
 	public void StopMicrophone() {
+		if (micStarting != null) {
+			StopCoroutine(micStarting);
+		}
 		micAudio.Stop();
 		Microphone.End(selectedDevice);
 	}
@@ -1332,9 +1337,9 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
         if (PlayerPrefs.GetString("SurveyDetectionAccuracyLastResponse", "") == "Ask me Later") {
             promptIntervalDays = RemoteSettings.GetInt("SurveyDetectionAccuracyPromptIntervalDaysAskMeLater", 3);
         }
-        // Days are encoded as year × 1000 + day of year, and the interval is added to that number
-        // directly.
-        if (PlayerPrefs.GetInt("SurveyDetectionAccuracyLastAnsweredDate", 0) + promptIntervalDays < (DateTime.Today.Year * 1000 + DateTime.Today.DayOfYear)) {
+        // Days are encoded as year × 1000 + day of year; the interval is taken off today's date
+        // before it is encoded, so it counts across a new year.
+        if (PlayerPrefs.GetInt("SurveyDetectionAccuracyLastAnsweredDate", 0) < (DateTime.Today.AddDays(-promptIntervalDays).Year * 1000 + DateTime.Today.AddDays(-promptIntervalDays).DayOfYear)) {
             NPBinding.UI.ShowAlertDialogWithMultipleButtons(
                 RemoteSettings.GetString("SurveyDetectionAccuracyPromptTitle", "Help Us Improve!"),
                 RemoteSettings.GetString("SurveyDetectionAccuracyPromptMessage", "Please rate recent note detection reliability:"),

@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class DinoNoteObject : FlyInOutNoteObject {
 
-	private Animator ani;
-
 	void Awake() {
 		ani = GetComponentInChildren<Animator>();
 	}

@@ -6,7 +6,7 @@ public class FlyInOutNoteObject : AbstractNoteObject
 	//
 	//	Flies in from the left/right, with animation if able.
 	//
-	private Animator ani;
+	protected Animator ani;
 
 	// Use this for initialization
 	void Awake ()

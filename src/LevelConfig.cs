@@ -31,7 +31,7 @@ public class NoteCluster
 	
 	public NoteChoice GetNoteChoice (string note)
 	{
-		return this.NoteChoices [NotationFunctions.GetScaleIndexFromString (note)];
+		return this.NoteChoices [NotationFunctions.GetScaleIndexFromString (note) - this.StartingNoteScaleIndex];
 	}
 	
 	public string ClusterCode {

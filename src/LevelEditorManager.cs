@@ -385,8 +385,9 @@ public class LevelEditorManager : Singleton<LevelEditorManager>, IView {
 
                 break;
         }
-        // The share and save calls take the captured texture up front, so the editor UI can be
-        // restored straight away, even while a native dialog is still open.
+        // The share and save calls take the captured texture up front, so it is released and the
+        // editor UI restored straight away, even while a native dialog is still open.
+        Destroy(tex);
         ButtonsPanel.SetActive(true);
         Stars.UpdateDisplay(CustomLevelConfig, ClefType.Both);  // Restores score
         WhiteBackground.enabled = false;
@@ -421,7 +422,6 @@ public class LevelEditorManager : Singleton<LevelEditorManager>, IView {
     public void SendLevelCard()
     {
 		Singleton<OuterGameLoop>.Instance.PlayMenuClick();
-        unlockForSession = true;
         if (Debug.isDebugBuild)
         {
             unlockForSession = true;

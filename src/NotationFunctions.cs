@@ -154,6 +154,8 @@ public static class NotationFunctions {
 	 * Will convert a time in a float (seconds.seconds) to a 
 	 * string with minutes and seconds and decimal places. */
 	public static string FormatTime(float theTime, int numDecimalPlacesToShow) {
+		// Rounded first, so that 59.5 s with no places carries into the minutes as 1:00.
+		theTime = (float)System.Math.Round((decimal)theTime, numDecimalPlacesToShow, System.MidpointRounding.AwayFromZero);
 		if (numDecimalPlacesToShow == 0) {
 			return string.Format("{0:0}:{1:00}", (int)(theTime / 60), theTime % 60);
 		}

@@ -30,6 +30,8 @@ public class PenaltyLabel : MonoBehaviour {
 		GetComponent<UILabel>().enabled = true;
 		// Moves from the centre to y -50 over animationTime.
 		iTweenExtensions.MoveTo(gameObject, new Vector3(0, -50, 0), animationTime, 0, EaseType.linear);
+		// An earlier penalty's hide is dropped, so this label gets its full time.
+		StopAllCoroutines();
 		StartCoroutine(animate1());
 	}
 

@@ -12,6 +12,8 @@ public class ShowWhileParentPressed : MonoBehaviour {
 
 	void Start () {
 		UIEventTrigger trigger = transform.parent.GetComponent<UIEventTrigger> ();
+		EventDelegate.Add (trigger.onPress, OnPress);
+		EventDelegate.Add (trigger.onRelease, OnRelease);
 	}
 
 	/// <summary>

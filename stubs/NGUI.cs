@@ -1,5 +1,7 @@
 // Stand-in for the NGUI user-interface kit: widgets that keep what they show (their ToString
-// says it), the panel, button, input, root and event trigger, TweenAlpha, NGUITools and NGUIMath.
+// says it), the panel, button, input, root, event trigger and its delegates, TweenAlpha, NGUITools
+// and NGUIMath.
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -66,7 +68,28 @@ public class UIPanel : MonoBehaviour
 
 public class UIButton : MonoBehaviour { }
 
-public class UIEventTrigger : MonoBehaviour { }
+/// <summary>Runs its onPress delegates when its object is pressed, its onRelease ones when let go.</summary>
+public class UIEventTrigger : MonoBehaviour
+{
+	public List<EventDelegate> onPress = new List<EventDelegate>();
+	public List<EventDelegate> onRelease = new List<EventDelegate>();
+
+	void OnPress(bool pressed) { EventDelegate.Execute(pressed ? onPress : onRelease); }
+}
+
+public class EventDelegate
+{
+	public delegate void Callback();
+
+	Callback callback;
+
+	public static void Add(List<EventDelegate> list, Callback callback) { list.Add(new EventDelegate { callback = callback }); }
+
+	public static void Execute(List<EventDelegate> list)
+	{
+		foreach (EventDelegate d in list) { d.callback(); }
+	}
+}
 
 public class UIInput : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using VoxelBusters.NativePlugins;
 using Xunit;
 
 public class DesignerTests
@@ -25,6 +26,14 @@ public class DesignerTests
 		string file = Path.Combine(Path.GetTempPath(), "card-" + text.GetHashCode() + ".png");
 		File.WriteAllBytes(file, made.EncodeToPNG());
 		return file;
+	}
+
+	/// <summary>The digits that the open parental gate spells out, as a parent types them.</summary>
+	static string GateCode()
+	{
+		string[] words = { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
+		string spelled = NativeUI.Open.Last().Message.Split("\n\n")[1].Split('\n')[0];
+		return string.Concat(spelled.Split(' ').Select(w => System.Array.IndexOf(words, w)));
 	}
 
 	[Fact]
@@ -124,6 +133,12 @@ public class DesignerTests
 		string gallery = VoxelBusters.NativePlugins.MediaLibrary.Folder;
 		int before = Directory.Exists(gallery) ? Directory.GetFiles(gallery).Length : 0;
 		Play.Run("tap LevelEditorManager SendLevelCard");
+		Assert.Equal("Parent/Teacher Access Only", Play.Dialog);
+		Play.Run("answer 2 000");
+		Assert.Equal("Incorrect Code", Play.Dialog);
+		Assert.False(ShareMenu.Instance.Visible);
+		Play.Run("answer 1", "tap LevelEditorManager SendLevelCard");
+		Play.Run("answer 1 " + GateCode());
 		Assert.True(ShareMenu.Instance.Visible);
 		Play.Run("tap ShareMenu/PhotoLibrary OnClick");
 		Assert.Equal("Permission", Play.Dialog);
@@ -132,7 +147,10 @@ public class DesignerTests
 		Assert.Equal(before + 1, Directory.GetFiles(gallery).Length);
 		Assert.True(Program.Resolve("ButtonsPanel").activeSelf);
 
-		Play.Run("answer 1", "tap LevelEditorManager SendLevelCard", "tap ShareMenu/Clipboard OnClick");
+		// Continue lets one share through; Unlock for Session lets the rest through too.
+		Play.Run("answer 1", "tap LevelEditorManager SendLevelCard");
+		Assert.Equal("Parent/Teacher Access Only", Play.Dialog);
+		Play.Run("answer 2 " + GateCode(), "tap ShareMenu/Clipboard OnClick");
 		Assert.Contains("[clipboard] " + Custom.LevelURL, Play.Log.ToString());
 		Assert.Equal("Level Card Link Copied to Clipboard", Play.Dialog);
 		Play.Run("answer 1", "tap LevelEditorManager SendLevelCard", "tap ShareMenu/Email OnClick", "wait 0.1");
@@ -193,7 +211,8 @@ public class DesignerTests
 		Assert.Contains("theme=supersonics", link);
 		string gallery = VoxelBusters.NativePlugins.MediaLibrary.Folder;
 		int before = Directory.Exists(gallery) ? Directory.GetFiles(gallery).Length : 0;
-		Play.Run("tap LevelEditorManager SendLevelCard", "tap ShareMenu/PhotoLibrary OnClick", "answer 1", "wait 0.1");
+		Play.Run("tap LevelEditorManager SendLevelCard");
+		Play.Run("answer 1 " + GateCode(), "tap ShareMenu/PhotoLibrary OnClick", "answer 1", "wait 0.1");
 		string[] saved = Directory.GetFiles(gallery).OrderBy(File.GetLastWriteTimeUtc).ThenBy(f => f).ToArray();
 		Assert.Equal(before + 2, saved.Length);
 
@@ -220,7 +239,8 @@ public class DesignerTests
 		Play.Run("tap LevelEditorManager ScanLevelCode", "answer 1", "key escape");
 		Assert.False(Designer.CameraActive);
 		Assert.True(Designer.Visible);
-		Play.Run("tap LevelEditorManager SendLevelCard", "key escape");
+		Play.Run("tap LevelEditorManager SendLevelCard");
+		Play.Run("answer 1 " + GateCode(), "key escape");
 		Assert.False(ShareMenu.Instance.Visible);
 		Assert.True(Designer.Visible);
 		Play.Run("key escape");
@@ -244,6 +264,7 @@ public class DesignerTests
 		Assert.Equal(made.LevelCodeCanonical, read.LevelCodeCanonical);
 		Assert.Equal("A & B", read.LevelName);
 		Assert.Equal(new[] { "F4b♭" }, read.BassNoteClusters[AccidentalType.Flat].GetSelectedNotes());
+		Assert.Equal("A4t", made.TrebleNoteClusters[AccidentalType.Natural].GetNoteChoice("A4").NoteString);
 		Assert.Equal("Level2", new LevelConfig { LevelNum = 2, NotesDeck = new[] { "C4" } }.LevelCodeCanonical);
 
 		Assert.Throws<System.FormatException>(() => read.LevelURL = "http://elsewhere.example/l/?v=1");

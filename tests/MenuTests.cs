@@ -180,9 +180,9 @@ public class MenuTests
 		Assert.Equal("GooglePlayBadge", Play.Get<UISprite>("StoreBadge").spriteName);
 		Assert.False(Program.Resolve("DebugMenu").activeSelf);
 
-		Play.Run("tap Button - Help/PressedLabel OnPress");
+		Play.Run("tap Button - Help OnPress true");
 		Assert.Equal(1f, Label("PressedLabel").alpha);
-		Play.Run("tap Button - Help/PressedLabel OnRelease", "wait 0.2");
+		Play.Run("tap Button - Help OnPress false", "wait 0.2");
 		Assert.InRange(Label("PressedLabel").alpha, 0.1f, 0.9f);
 		Play.Run("wait 0.5");
 		Assert.Equal(0f, Label("PressedLabel").alpha);

@@ -20,5 +20,11 @@ public class StartTests
 		Assert.Equal("2", Play.Get<UILabel>("Button - Level/Content/LevelLabel").text);
 		Assert.Equal("LINES", Play.Get<UILabel>("HomeScreen/LevelInfo/LevelName").text);
 		Play.NoErrors();
+
+		// A second config controller is turned away; the scene's stays the one found.
+		ConfigControllerSingleton kept = ConfigControllerSingleton.instance;
+		new GameObject("Second").AddComponent<ConfigControllerSingleton>();
+		Play.Run("wait 0.1");
+		Assert.Same(kept, ConfigControllerSingleton.instance);
 	}
 }

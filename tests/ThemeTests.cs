@@ -73,17 +73,17 @@ public class ThemeTests
 	public void TheShowcaseLoopsUntilTheWindowIsHidden()
 	{
 		Play.Fresh(("currentver", 155));
-		OuterGameLoop.Instance.UnlockThemeByName("Dinosaurs", false);
-		Transform dino = Program.Resolve("NoteObjectContainer").transform.GetChild(0);
+		OuterGameLoop.Instance.UnlockThemeByName("Basketball", false);
+		Transform ball = Program.Resolve("NoteObjectContainer").transform.GetChild(0);
 		Play.Run("wait 0.5");
-		Vector3 pulse = dino.localScale;
+		Vector3 pulse = ball.localScale;
 		Play.Run("wait 3.3");
-		Assert.NotEqual(pulse, dino.localScale);
-		Assert.NotEmpty(dino.GetComponents<iTween>());
+		Assert.NotEqual(pulse, ball.localScale);
+		Assert.NotEmpty(ball.GetComponents<iTween>());
 		Play.Run("tap NewThemeWindow Hide");
-		Vector3 stopped = dino.localScale;
+		Vector3 stopped = ball.localScale;
 		Play.Run("wait 0.5");
-		Assert.Equal(stopped, dino.localScale);
+		Assert.Equal(stopped, ball.localScale);
 	}
 
 	[Fact]
@@ -102,7 +102,10 @@ public class ThemeTests
 			Play.Run("wait 0.2");
 			Assert.False(moving.localPosition == goal && moving.localScale == Vector3.one, prefab + " arrived at once");
 			Play.Run("wait 1.2");
-			if (prefab == "Dino") { Assert.Equal("enter", note.GetComponentInChildren<Animator>().state); }
+			if (prefab == "Dino") {
+				Assert.Equal("enter", note.GetComponentInChildren<Animator>().state);
+				Assert.Equal("EnterIdle", note.GetComponentInChildren<Animator>().trigger);
+			}
 			Assert.Equal(goal, moving.localPosition);
 			Assert.Equal(Vector3.one, moving.localScale);
 			note.ExitScene();

@@ -216,6 +216,10 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
+
+		public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(c => c == routine); }
+
+		public void StopAllCoroutines() { Host.StopCoroutines(c => c.owner == this); }
 	}
 
 	public class YieldInstruction { }
