@@ -7,6 +7,6 @@ public class BuildNoLabel : MonoBehaviour
 	void Start ()
 	{
 		// Build number is fixed in code; config version reads 0 until remote settings supply one.
-		GetComponent<UILabel> ().text = "Build " + 155 + ", Config " + RemoteSettings.GetInt ("ActiveConfigVersion", 0);
+		GetComponent<UILabel> ().text = "Build " + OuterGameLoop.buildno + ", Config " + RemoteSettings.GetInt ("ActiveConfigVersion", 0);
 	}
 }

@@ -685,7 +685,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
                 {"theme", Singleton<OuterGameLoop>.Instance.CurrentTheme.themeName},
                 {"hints", (Singleton<SettingsRepo>.Instance.Hints ? "on" : "off")},
                 {"penalties", (Singleton<SettingsRepo>.Instance.WrongAnswerPenalties ? "on" : "off")},
-                {"buildno", 155},
+                {"buildno", OuterGameLoop.buildno},
                 {"deviceModel", SystemInfo.deviceModel},
                 {"deviceFamily", NotationFunctions.deviceFamily()},
                 {"osVersion", NotationFunctions.getOsVersion()},
@@ -861,7 +861,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
                 {"theme", _outerGameLoop.CurrentTheme.themeName},
                 {"hints", (Singleton<SettingsRepo>.Instance.Hints ? "on" : "off")},
                 {"penaltiesEnabled", (Singleton<SettingsRepo>.Instance.WrongAnswerPenalties ? "on" : "off")},
-                {"buildno", 155},
+                {"buildno", OuterGameLoop.buildno},
                 {"tuningOffset", NotationFunctions.RoundToDecimalPlaces(tuningOffset, 1)},
                 {"timerVisible", Singleton<TimerToggleButton>.Instance.Visible ? "visible" : "hidden"},
             });
@@ -886,7 +886,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
                 {"skipped", skipped},
                 {"theme", _outerGameLoop.CurrentTheme.themeName},
                 {"hints", (Singleton<SettingsRepo>.Instance.Hints ? "on" : "off")},
-                {"buildno", 155},
+                {"buildno", OuterGameLoop.buildno},
                 {"tuningOffset", NotationFunctions.RoundToDecimalPlaces(tuningOffset, 1)},
                 {"timerVisible", Singleton<TimerToggleButton>.Instance.Visible ? "visible" : "hidden"},
             });
@@ -1392,7 +1392,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
                 {"levelNum", levelConfig.LevelNum},
                 {"clefs", currentClefs.ToString()},
 
-                {"buildno", 155},
+                {"buildno", OuterGameLoop.buildno},
                 {"deviceModel", SystemInfo.deviceModel},
                 {"deviceFamily", NotationFunctions.deviceFamily()},
                 {"osVersion", NotationFunctions.getOsVersion()},
