@@ -1022,7 +1022,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
         ClearDetectionBuffer();
 
         int prevMidiNote = NotationFunctions.GetMidiNoteFromString(prevNote);
-        const int MAX_EXTRA_TRIES_FOR_NON_DUPLICTE_NOTE = 2;
+        const int MAX_EXTRA_TRIES_FOR_NON_DUPLICATE_NOTE = 2;
         int extraTries = 0;
         int index;
         // Up to three draws try to avoid repeating the previous note's pitch. This applies only
@@ -1034,7 +1034,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
             midiNoteToGuess = NotationFunctions.GetMidiNoteFromString(noteToGuess);
             Debug.Log("noteToGuess = " + noteToGuess + " (prevNote = " + prevNote + ")");
             ++extraTries;
-        } while (prevMidiNote == midiNoteToGuess && extraTries <= MAX_EXTRA_TRIES_FOR_NON_DUPLICTE_NOTE
+        } while (prevMidiNote == midiNoteToGuess && extraTries <= MAX_EXTRA_TRIES_FOR_NON_DUPLICATE_NOTE
             && levelConfig.NotesCount(ClefType.Both) / levelConfig.Reps > 2
             && notesRemaining.Count > 1);
 		notesRemaining.RemoveAt(index);

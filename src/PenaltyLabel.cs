@@ -32,10 +32,10 @@ public class PenaltyLabel : MonoBehaviour {
 		iTweenExtensions.MoveTo(gameObject, new Vector3(0, -50, 0), animationTime, 0, EaseType.linear);
 		// An earlier penalty's hide is dropped, so this label gets its full time.
 		StopAllCoroutines();
-		StartCoroutine(animate1());
+		StartCoroutine(HideAfterHold());
 	}
 
-	IEnumerator animate1() {
+	IEnumerator HideAfterHold() {
 		// The label hides after the move plus the hold: with the defaults, 1 + 1 = 2 seconds.
 		yield return new WaitForSeconds(animationTime + holdTime);
 		Hide();

@@ -64,9 +64,9 @@ public class SettingsMenu : Singleton<SettingsMenu> {
 		UpdateButtonStates ();
 		PlaySoundSelectOption (SettingsRepo.Instance.Hints);
 
-		var lessAnimation = new Dictionary<string, object>();
-		lessAnimation.Add("hints", SettingsRepo.Instance.Hints ? "on" : "off");
-		Analytics.CustomEvent("ToggleHints", lessAnimation);
+		var hintsDict = new Dictionary<string, object>();
+		hintsDict.Add("hints", SettingsRepo.Instance.Hints ? "on" : "off");
+		Analytics.CustomEvent("ToggleHints", hintsDict);
 	}
 
 	/// <summary>
