@@ -1384,7 +1384,7 @@ public class CoreGameLoop : Singleton<CoreGameLoop>
     /// </summary>
     public void SurveyDetectionAccuracyResult2(string buttonPressed, string textResponse) {
         if(!Debug.isDebugBuild){
-            var analyticsResult = Analytics.CustomEvent("SurveyDetectionAccuracy", new Dictionary<string, object> {
+            Analytics.CustomEvent("SurveyDetectionAccuracy", new Dictionary<string, object> {
                 {"rating", surveyDetectionAccuracyRating},
                 {"comments", (buttonPressed == "Send") ? textResponse : string.Empty},
 

@@ -61,7 +61,7 @@ public class HelpTextWidget : UILabelParent
     /// </summary>
     void OnClick()
     {
-        AnalyticsResult result = UnityEngine.Analytics.Analytics.CustomEvent("HelpNoteDetectionMoreTips", new System.Collections.Generic.Dictionary<string, object>());
+        UnityEngine.Analytics.Analytics.CustomEvent("HelpNoteDetectionMoreTips", new System.Collections.Generic.Dictionary<string, object>());
 
 	NPBinding.UI.ShowAlertDialogWithMultipleButtons("Note Detection Tips", 
 						    "Having trouble with note detection? Try the following:\n\n" +

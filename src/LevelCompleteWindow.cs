@@ -172,7 +172,6 @@ public class LevelCompleteWindow : Singleton<LevelCompleteWindow>, IView
 	star1.enabled = (this.stars >= 1);
 	star2.enabled = (this.stars >= 2);
 	star3.enabled = (this.stars >= 3);
-	int numNotes = levelConfig.GetFilteredNotesDeck(clefs).Length;
 	// Only the next goal is shown: the 2-star time with one star, the 3-star time with two.
 	goal2.enabled = goal2b.enabled = (this.stars == 1);
 	goal3.enabled = goal3b.enabled = (this.stars == 2);
@@ -186,8 +185,7 @@ public class LevelCompleteWindow : Singleton<LevelCompleteWindow>, IView
 	PlayerPrefs.SetInt("counter-levelcomplete", PlayerPrefs.GetInt("counter-levelcomplete", 0) + 1);
 	
 	// The app title is hidden when the rating widget takes its place.
-	bool result = ShowRatingWidgetIfEligible(this.stars);
-	if (result)
+	if (ShowRatingWidgetIfEligible(this.stars))
 	{
 	    AppTitle.SetActive(false);
 	}

@@ -141,9 +141,7 @@ public class LevelConfig
 	
 	public string LevelURL {
 		get {
-			var ret = "http://www.levelcards.example/l/?";
-			
-			return ret + this.LevelCode;
+			return "http://www.levelcards.example/l/?" + this.LevelCode;
 		} set {			
 			string url = value;
 								
@@ -210,12 +208,10 @@ public class LevelConfig
 			
 			return clusterCodeString;
 		} set {
-			var clusterCode = value;
-				
 			// Clearing first makes omitted accidentals empty, Reps 1 and the title default unless
 			// "t" is present.
 			this.ClearNotes ();
-			string[] pairs = clusterCode.Split (new char[]{'&'});
+			string[] pairs = value.Split (new char[]{'&'});
 				
 			foreach (var pair in pairs) {
 				if (pair != string.Empty) {

@@ -35,7 +35,7 @@ public class SettingsMenu : Singleton<SettingsMenu> {
 		btnSound = GameObject.Find ("Button - Sound").GetComponent<UIButton> ();
 		btnSeasonal = GameObject.Find ("Button - Seasonal").GetComponent<UIButton> ();
 
-		_outerGameLoop = GameObject.Find ("OuterGameLoop").GetComponent<OuterGameLoop> ();;
+		_outerGameLoop = GameObject.Find ("OuterGameLoop").GetComponent<OuterGameLoop> ();
 		SettingsGroup = GameObject.Find ("SettingsGroup");
 
 		UpdateButtonStates ();

@@ -78,7 +78,7 @@ public class Theme {
 
 			// load one noteobject into the theme button
 			if (i == 0) {
-				AbstractNoteObject theme = GameObject.Instantiate (prototype) as AbstractNoteObject;
+				AbstractNoteObject theme = GameObject.Instantiate (prototype);
 				theme.transform.SetParent (btnThemeSwitch.transform, false);
 				theme.transform.localPosition = new Vector3 (0, 7, -100);
 			}
@@ -108,7 +108,7 @@ public class Theme {
 	}
 
 	AbstractNoteObject InstantiateNoteObject (AbstractNoteObject prototype) {
-		AbstractNoteObject objInstantiated = GameObject.Instantiate (prototype) as AbstractNoteObject;
+		AbstractNoteObject objInstantiated = GameObject.Instantiate (prototype);
 		objInstantiated.transform.SetParent (noteObjectsParent.transform, false);
 		objInstantiated.transform.localPosition = new Vector3 (0, 1400, 0);
 		return objInstantiated;

@@ -40,8 +40,7 @@ public class demo : MonoBehaviour
 
         foreach (Transform part in _ball.transform)
         {
-            GameObject partObject = (GameObject) part.gameObject;
-            partObject.GetComponent<MeshRenderer>().material.SetFloat("_OutlineWidth", _outline ? 0.5f : 0f);
+            part.GetComponent<MeshRenderer>().material.SetFloat("_OutlineWidth", _outline ? 0.5f : 0f);
 
         }
     }
@@ -52,8 +51,7 @@ public class demo : MonoBehaviour
 
         foreach (Transform part in _ball.transform)
         {
-            GameObject partObject = (GameObject) part.gameObject;
-            partObject.GetComponent<MeshRenderer>().material.SetFloat("_ShadePower", _shade ? 1 : 0);
+            part.GetComponent<MeshRenderer>().material.SetFloat("_ShadePower", _shade ? 1 : 0);
 
         }
     }
@@ -64,8 +62,7 @@ public class demo : MonoBehaviour
 
         foreach (Transform part in _ball.transform)
         {
-            GameObject partObject = (GameObject) part.gameObject;
-            partObject.GetComponent<MeshRenderer>().material.SetFloat("_ShadowPower", _shadow ? 0.2f : 0);
+            part.GetComponent<MeshRenderer>().material.SetFloat("_ShadowPower", _shadow ? 0.2f : 0);
 
         }
     }
@@ -76,8 +73,7 @@ public class demo : MonoBehaviour
 
         foreach (Transform part in _ball.transform)
         {
-            GameObject partObject = (GameObject) part.gameObject;
-            partObject.GetComponent<MeshRenderer>().material.SetFloat("_DiffusePower", _diffuse ? 1 : 0);
+            part.GetComponent<MeshRenderer>().material.SetFloat("_DiffusePower", _diffuse ? 1 : 0);
 
         }
     }
