@@ -12,7 +12,7 @@ public class DesignerTests
 
 	static void Open()
 	{
-		Play.Fresh(("currentver", 155), ("flag-dismissedLevelDesignerWelcome", 1));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("flag-dismissedLevelDesignerWelcome", 1));
 		Play.Run("tap OuterGameLoop btnShowLevelSelectionWindow", "tap LevelSelectionWindow OpenCustomNoteSelector");
 	}
 
@@ -39,7 +39,7 @@ public class DesignerTests
 	[Fact]
 	public void TheDesignerOpensWithItsTourUntilItIsFinished()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap OuterGameLoop btnShowLevelSelectionWindow", "tap LevelSelectionWindow OpenCustomNoteSelector", "wait 0.5");
 		Assert.True(Designer.Visible);
 		Assert.Equal("Welcome to Level Designer!", Play.Dialog);
@@ -217,7 +217,7 @@ public class DesignerTests
 		Assert.Equal(before + 2, saved.Length);
 
 		// On another phone, the bare QR code of that card unlocks the Supersonics theme.
-		Play.Fresh(("currentver", 155), ("flag-dismissedLevelDesignerWelcome", 1));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("flag-dismissedLevelDesignerWelcome", 1));
 		Texture2D picture = saved.Select(Load).First(t => QRCodeDecodeController.DecodeByStaticPic(t) != "");
 		Assert.Equal(link, QRCodeDecodeController.DecodeByStaticPic(picture));
 		Assert.True(Designer.ApplyLevelURL(link, "test"));

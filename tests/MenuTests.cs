@@ -10,7 +10,7 @@ public class MenuTests
 	[Fact]
 	public void SettingsToggleAreKeptAndGreyTheirButtons()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Assert.False(Program.Resolve("SettingsGroup").activeSelf);
 		Play.Run("tap SettingsMenu ToggleSettingsMenu");
 		Assert.True(Program.Resolve("SettingsGroup").activeSelf);
@@ -40,7 +40,7 @@ public class MenuTests
 	[Fact]
 	public void SettingsDefaultWithPenaltiesFromTheRemoteSettings()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		PlayerPrefs.DeleteAll();
 		SettingsRepo settings = SettingsRepo.Instance;
 		Assert.True(settings.Hints && settings.SoundEffects && settings.SeasonalThemes && settings.WrongAnswerPenalties);
@@ -54,7 +54,7 @@ public class MenuTests
 	[Fact]
 	public void TheTimerButtonHidesAndShowsTheTimer()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap TimerAndHighScore ToggleTimer");
 		Assert.False(Play.Get<UISprite>("TimerIndicator").enabled);
 		Assert.False(Label("HighScoreIndicator/HighScoreLabel").enabled);
@@ -66,7 +66,7 @@ public class MenuTests
 	[Fact]
 	public void LevelSelectionShowsEachLevelForTheChosenClef()
 	{
-		Play.Fresh(("currentver", 155), ("default-hs-2T", 12f));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("default-hs-2T", 12f));
 		Play.Run("tap OuterGameLoop btnChangeCurrentLevel");
 		Assert.True(LevelSelectionWindow.Instance.Visible);
 		Assert.True(Play.Get<UISprite>("DarkenOverlay").enabled);
@@ -95,7 +95,7 @@ public class MenuTests
 	[Fact]
 	public void TheLevelButtonHintShowsOnTheFirstOpenings()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Assert.True(Program.Resolve("HomeScreen/LevelInfo").activeSelf);
 		Assert.Equal("LEVEL CHANGE BUTTON", Label("HomeScreen/LevelInfo/LevelName").text);
 		for (int i = 0; i < 4; i++) { Play.Run("tap OuterGameLoop btnShowLevelSelectionWindow", "tap LevelSelectionWidget1 SelectLevel"); }
@@ -105,7 +105,7 @@ public class MenuTests
 	[Fact]
 	public void TheBackKeyLeavesEachScreen()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap OuterGameLoop btnShowLevelSelectionWindow", "key escape");
 		Assert.True(HomeScreen.Instance.Visible);
 		Play.Run("tap CoreGameLoop StartSession", "answer 1", "key space", "key escape");
@@ -122,7 +122,7 @@ public class MenuTests
 	[Fact]
 	public void TheBackKeyLeavesTheLevelCompleteWindow()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap CoreGameLoop StartSession", "answer 1", "key space");
 		for (int i = 0; i < 5; i++) { Play.Run("key space"); }
 		Play.Run("wait 1", "key escape");
@@ -139,7 +139,7 @@ public class MenuTests
 		Play.Fresh(("currentver", 140));
 		Play.Run("wait 0.5");
 		Assert.Equal("New: Wrong Note Penalties!", Play.Dialog);
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("wait 0.5");
 		Assert.Null(Play.Dialog);
 
@@ -160,7 +160,7 @@ public class MenuTests
 	[Fact]
 	public void TheHelpTextTapOffersMoreTips()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap HelpTextWidget OnClick");
 		Assert.Equal("Note Detection Tips", Play.Dialog);
 		Play.Run("answer 2");
@@ -173,7 +173,7 @@ public class MenuTests
 	public void TheSmallWidgetsShowWhatTheyStandFor()
 	{
 		System.IO.File.WriteAllText(Program.RemoteSettingsFile, "ActiveConfigVersion=7\n");
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		System.IO.File.Delete(Program.RemoteSettingsFile);
 		Assert.Equal("Build 155, Config 7", Label("BuildNoLabel").text);
 		Assert.Equal("Rate on Google Play", Label("RateLabel").text);
@@ -197,7 +197,7 @@ public class MenuTests
 	[Fact]
 	public void TheViewManagerShowsOneViewAndRemembersThePrevious()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		ViewManager views = ViewManager.Instance;
 		views.CurrentView = LevelSelectionWindow.Instance;
 		Assert.False(HomeScreen.Instance.Visible);

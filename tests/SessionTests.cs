@@ -9,7 +9,7 @@ public class SessionTests
 	[Fact]
 	public void CalibratesOnMiddleCPlaysTheLevelAndKeepsTheBestTime()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap CoreGameLoop StartSession", "answer 1", "play C4 0.005", "wait 0.5");
 		Assert.StartsWith("Too Soft", Label("InGameGUI/NoteText").text);
 		Assert.True(CoreGameLoop.Instance.IsWaitingForC);
@@ -44,7 +44,7 @@ public class SessionTests
 	[Fact]
 	public void EachNoteShowsItsAccidentalAndLedgerLines()
 	{
-		Play.Fresh(("currentver", 155), ("current-level", 3));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("current-level", 3));
 		Play.Run("tap CoreGameLoop StartSession", "answer 1", "key space");
 		for (int i = 0; i < 7; i++) {
 			string note = Play.Target;
@@ -60,7 +60,7 @@ public class SessionTests
 	[Fact]
 	public void AnOutOfTuneReadingWeighsLessThanAnInTuneOne()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Calibrate();
 		int target = NotationFunctions.GetMidiNoteFromString(Play.Target);
 		Play.Run("play off", "wait 1");
@@ -78,7 +78,7 @@ public class SessionTests
 	[Fact]
 	public void AToneFarFromMiddleCIsNotTakenForIt()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap CoreGameLoop StartSession", "answer 1", "play G4", "wait 0.6");
 		Assert.True(CoreGameLoop.Instance.IsWaitingForC);
 		Assert.DoesNotContain("Note Is Correct!", Play.Log.ToString());
@@ -87,7 +87,7 @@ public class SessionTests
 	[Fact]
 	public void HeldWrongNotesCostOnePenaltyEachUnlessPenaltiesAreOff()
 	{
-		Play.Fresh(("currentver", 155), ("current-level", 2));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("current-level", 2));
 		Play.Calibrate();
 		int target = NotationFunctions.GetMidiNoteFromString(Play.Target);
 		// Six wrong notes near the target, none an octave from middle C, the last note accepted.
@@ -117,7 +117,7 @@ public class SessionTests
 	[Fact]
 	public void SpaceAndThePauseMenuSkipContinueAndQuit()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap CoreGameLoop StartSession", "answer 1", "key space");
 		Assert.False(CoreGameLoop.Instance.IsWaitingForC);
 		string first = Play.Target;
@@ -147,7 +147,7 @@ public class SessionTests
 	[Fact]
 	public void HelpTextAfterEightSecondsAndTheHintAfterTwenty()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Calibrate();
 		Play.Run("play off", "wait 7");
 		Assert.False(Play.Get<HelpTextWidget>("HelpTextWidget").childrenEnabled);
@@ -162,7 +162,7 @@ public class SessionTests
 	[Fact]
 	public void SilenceShowsTheMicrophoneMessageUntilSoundReturns()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Calibrate();
 		Play.Run("play off", "wait 0.5");
 		Assert.False(Program.Resolve("MicPermission").activeSelf);
@@ -180,7 +180,7 @@ public class SessionTests
 	[Fact]
 	public void ADeniedMicrophoneHearsSilenceAndTheMessageSaysSo()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap CoreGameLoop StartSession", "answer 2", "play C4", "wait 2");
 		Assert.True(CoreGameLoop.Instance.IsWaitingForC);
 		Assert.True(Program.Resolve("MicPermission").activeSelf);
@@ -190,7 +190,7 @@ public class SessionTests
 	[Fact]
 	public void ResultsDetailsRevealRatingAndTheSurvey()
 	{
-		Play.Fresh(("currentver", 155), ("counter-levelcomplete", 4));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("counter-levelcomplete", 4));
 		Play.Run("tap TimerAndHighScore ToggleTimer");
 		Play.Run("tap CoreGameLoop StartSession", "answer 1", "play C4", "wait 1", "tap CoreGameLoop IncorrectTest");
 		Assert.False(Label("PenaltyLabel").enabled);
@@ -227,7 +227,7 @@ public class SessionTests
 	[Fact]
 	public void RatingWidgetNeedsTwoStarsAndNoPoorSurveyAnswer()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		LevelCompleteWindow window = LevelCompleteWindow.Instance;
 		Assert.False(window.ShowRatingWidgetIfEligible(1));
 		PlayerPrefs.SetString("SurveyDetectionAccuracyLastResponse", "Poor");
@@ -244,7 +244,7 @@ public class SessionTests
 	[Fact]
 	public void DebugCallsSaveTheWindowLengthAndApplyOnePenalty()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap CoreGameLoop RandomisePitchTimeInterval");
 		int saved = PlayerPrefs.GetInt("PitchTimeIntervalB", 0);
 		Assert.InRange(saved, 60, 179);

@@ -13,7 +13,7 @@ public class ThemeTests
 	[Fact]
 	public void SwitchingCyclesThroughTheAvailableThemesAndIsRemembered()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Assert.Equal("Ladybug(Clone)", ThemeButton);
 		Play.Run("tap OuterGameLoop SwitchTheme");
 		Assert.Equal("Soccer", OuterGameLoop.Instance.CurrentTheme.themeName);
@@ -31,7 +31,7 @@ public class ThemeTests
 	[Fact]
 	public void ASeasonalThemeInSeasonIsAnnouncedOnceAYear()
 	{
-		Play.Fresh(("currentver", 155), ("setting-seasonalthemes", 1));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("setting-seasonalthemes", 1));
 		Theme inSeason = Themes.themes.FirstOrDefault(t => t.IsSeasonal && t.IsAvailable);
 		if (inSeason == null) {
 			Assert.False(NewThemeWindow.Instance.Visible);
@@ -54,7 +54,7 @@ public class ThemeTests
 	[Fact]
 	public void FiveTapsOnSoccerUnlockBasketball()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Run("tap OuterGameLoop SecretThemeButton", "tap OuterGameLoop SwitchTheme");
 		for (int i = 0; i < 4; i++) { Play.Run("tap OuterGameLoop SecretThemeButton"); }
 		Assert.False(NewThemeWindow.Instance.Visible);
@@ -72,7 +72,7 @@ public class ThemeTests
 	[Fact]
 	public void TheShowcaseLoopsUntilTheWindowIsHidden()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		OuterGameLoop.Instance.UnlockThemeByName("Basketball", false);
 		Transform ball = Program.Resolve("NoteObjectContainer").transform.GetChild(0);
 		Play.Run("wait 0.5");
@@ -89,7 +89,7 @@ public class ThemeTests
 	[Fact]
 	public void EachNoteObjectEntersToItsPlaceAndLeavesIt()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Vector3 place = new Vector3(0, -100, -100);
 		foreach (string prefab in new[] { "Ladybug", "SoccerBall", "Balloon", "Dino", "Jet", "Snowflake" }) {
 			AbstractNoteObject note = UnityEngine.Object.Instantiate((AbstractNoteObject)Resources.Load("NoteObjects/" + prefab, typeof(AbstractNoteObject)));
@@ -118,7 +118,7 @@ public class ThemeTests
 	[Fact]
 	public void InAGameTheObjectsTakeTurnsBlinkAndTheStaffFollowsTheClef()
 	{
-		Play.Fresh(("currentver", 155), ("current-level", 2), ("theme-unlocked-piano safari", 1), ("current-theme", "Piano Safari"));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("current-level", 2), ("theme-unlocked-piano safari", 1), ("current-theme", "Piano Safari"));
 		Assert.Equal(6, Program.Resolve("note_objects").transform.childCount);
 		Play.Run("tap CoreGameLoop StartSession", "answer 1", "key space");
 		FieldInfo current = typeof(CoreGameLoop).GetField("currentNoteObject", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -148,7 +148,7 @@ public class ThemeTests
 	[Fact]
 	public void FeedbackMarkersGrowAndShrinkUnlessLessAnimation()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		Play.Calibrate();
 		Transform correct = Program.Resolve("CorrectFeedbackContainer").transform;
 		Play.Run("play " + Play.Target, "wait 0.2");
@@ -165,7 +165,7 @@ public class ThemeTests
 	[Fact]
 	public void AvailabilityFollowsTheLockTheSeasonAndTheSetting()
 	{
-		Play.Fresh(("currentver", 155), ("setting-seasonalthemes", 1));
+		Play.Fresh(("currentver", OuterGameLoop.buildno), ("setting-seasonalthemes", 1));
 		DateTime today = DateTime.Today, away = today.AddMonths(6);
 		Theme plain = new Theme { themeName = "Plain" };
 		Theme hidden = new Theme { themeName = "Hidden", secret = true, monthStart = today.Month, dayStart = 1, monthEnd = today.Month, dayEnd = today.Day };
@@ -183,7 +183,7 @@ public class ThemeTests
 	[Fact]
 	public void FewerPrefabsGetMoreCopiesEach()
 	{
-		Play.Fresh(("currentver", 155));
+		Play.Fresh(("currentver", OuterGameLoop.buildno));
 		string[] prefabs = { "Ladybug", "Dino", "Jet", "Balloon" };
 		int[] expected = { 3, 4, 6, 4 };
 		for (int n = 1; n <= 4; n++) {
